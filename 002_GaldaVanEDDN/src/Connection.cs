@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -10,7 +11,6 @@ using System.Threading;
 using GaldaVan.Elite;
 using NetMQ;
 using NetMQ.Sockets;
-using NetMQ.zmq;
 
 namespace GaldaVan.EDDN
 {
@@ -19,7 +19,6 @@ namespace GaldaVan.EDDN
         public const string EddnRelayUrl = "tcp://eddn-relay.elite-markets.net:9500";
         public const string FirehoseUrl = "tcp://firehose.elite-market-data.net:9050";
 
-        NetMQContext myNmq;
         SubscriberSocket myEddnSocket;
         bool bShouldExit;
         Thread myThread;
@@ -35,14 +34,9 @@ namespace GaldaVan.EDDN
 
         ~Connection()
         {
-            // Finalizers run in no guaranteed order, so the socket and context may already have
-            // been finalized by this point.
+            // Finalizers run in no guaranteed order, so the socket may already have been finalized
+            // by this point.
             Disconnect();
-            if (myNmq != null)
-            {
-                myNmq.Dispose();
-                myNmq = null;
-            }
         }
 
         /// <summary>
@@ -62,17 +56,12 @@ namespace GaldaVan.EDDN
         {
             try
             {
-                if (myNmq == null)
-                {
-                    myNmq = NetMQContext.Create();
-                }
-
-                myEddnSocket = myNmq.CreateSubscriberSocket();
+                myEddnSocket = new SubscriberSocket();
                 myEddnSocket.Options.TcpKeepalive = true;
                 myEddnSocket.Options.TcpKeepaliveIdle = TimeSpan.FromSeconds(30);
                 myEddnSocket.Options.TcpKeepaliveInterval = TimeSpan.FromSeconds(10);
                 myEddnSocket.ReceiveReady += myEddnSocket_ReceiveReady;
-                myEddnSocket.Connect(EddnRelayUrl);
+                myEddnSocket.Connect(ConfigurationManager.AppSettings["EddnRelayUrl"] ?? EddnRelayUrl);
                 // An empty prefix subscribes to every message on the relay.
                 myEddnSocket.Subscribe("");
                 myLastConnection = DateTime.Now;
@@ -227,7 +216,7 @@ namespace GaldaVan.EDDN
                     {
                         try
                         {
-                            var data = myEddnSocket.Receive(SendReceiveOptions.DontWait);
+                            var data = myEddnSocket.ReceiveFrameBytes();
 
                             using (var ms = new MemoryStream(data))
                             {
@@ -386,7 +375,7 @@ namespace GaldaVan.EDDN
                     {
                         try
                         {
-                            var data = myEddnSocket.Receive(SendReceiveOptions.DontWait);
+                            var data = myEddnSocket.ReceiveFrameBytes();
 
                             using (var ms = new MemoryStream(data))
                             {

@@ -289,7 +289,7 @@ namespace GaldaVan.UX
                                 CommodityType commodityType = Commodity.TypeFromName(strCommodityName);
 
                                 Commodity commodity = null;
-                                if (commodityType == CommodityType.Rare)
+                                if (commodityType == CommodityType.Unknown)
                                 {
                                     // Rare goods must have a supply or demand value: `.Value`
                                     // throws when that column was empty, and the whole file read
@@ -1627,7 +1627,7 @@ namespace GaldaVan.UX
             CommodityType type = Commodity.TypeFromName(commodityName);
 
             Commodity commodity = null;
-            if (type == CommodityType.Rare)
+            if (type == CommodityType.Unknown)
             {
                 // A rare good without both a buy and a sell price is dropped entirely.
                 if (null == sell) return null;

@@ -134,7 +134,7 @@ namespace GaldaVan.UX
         {
             if (IgnoreImperialSlaves == true)
             {
-                if (commodity.Type == CommodityType.ImperialSlaves) return true;                
+                if (commodity.Type == CommodityType.Imperial_Slaves) return true;                
             }
             if(IgnoreSlaves == true)
             {
@@ -142,7 +142,7 @@ namespace GaldaVan.UX
             }
             if(IgnoreNarcotics == true)
             {
-                if (commodity.Type == CommodityType.NarcoticType) return true;
+                if (commodity.Type == CommodityType.Narcotics) return true;
             }
 
             CommodityStatistic comStats = Program.GaldaVan.CommodityStatistics[commodity.Type];
@@ -170,7 +170,7 @@ namespace GaldaVan.UX
         {
             if (IgnoreImperialSlaves == true)
             {
-                if (commodity.Type == CommodityType.ImperialSlaves) return true;
+                if (commodity.Type == CommodityType.Imperial_Slaves) return true;
             }
             if (IgnoreSlaves == true)
             {
@@ -178,7 +178,7 @@ namespace GaldaVan.UX
             }
             if (IgnoreNarcotics == true)
             {
-                if (commodity.Type == CommodityType.NarcoticType) return true;
+                if (commodity.Type == CommodityType.Narcotics) return true;
             }
 
             CommodityStatistic comStats = Program.GaldaVan.CommodityStatistics[commodity.Type];

@@ -116,11 +116,11 @@ namespace GaldaVan.UX
             get
             {
                 // Null means no commodity filter, whether the box is blank or the name maps to
-                // CommodityUnknown.
+                // Unknown.
                 if (string.IsNullOrEmpty(cbCommodity.Text))
                     return null;
                 Elite.CommodityType ct = Elite.Commodity.TypeFromName(cbCommodity.Text);
-                if (ct == Elite.CommodityType.CommodityUnknown)
+                if (ct == Elite.CommodityType.Unknown)
                     return null;
                 return ct;
             }

@@ -221,4 +221,15 @@ namespace GaldaVan.UX
          return row;
       }
    }
+
+   public static class NullableBoolExtensions
+   {
+      /// <summary>
+      /// Empty when the value is unknown, otherwise "Yes" or "No".
+      /// </summary>
+      public static string ToYesNoString(this bool? value)
+      {
+         return value.HasValue ? (value.Value ? "Yes" : "No") : "";
+      }
+   }
 }
