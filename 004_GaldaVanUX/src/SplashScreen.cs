@@ -53,10 +53,8 @@ namespace GaldaVan.UX
         {
             try
             {
-                // The result stays Cancel unless every step completes. An exception leaves it
-                // Cancel and skips to the close below.
-                this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-
+                // The result is OK only when every step completes. An exception skips to the close
+                // below, which gives Cancel or Abort.
                 int nLastErrorCount = 0;
                 // Six steps, one for each PerformStep call below.
                 pbLoading.Maximum = 6;
@@ -154,7 +152,8 @@ namespace GaldaVan.UX
         {
             // A close before EDDN is connected, whether from the user or after a failure, aborts
             // the loaders and exits the application.
-            if(bCompleted == false)
+            // Setting DialogResult and Application.Exit close the form again, so this acts once.
+            if(bCompleted == false && bAbort == false)
             {
                 bAbort = true;
                 DialogResult = DialogResult.Abort;

@@ -19,10 +19,11 @@ namespace GaldaVan.UX
 				Application.EnableVisualStyles();
 				Application.SetCompatibleTextRenderingDefault(false);
 				SplashScreen splashScreen = new SplashScreen();
-				splashScreen.ShowDialog();
-
-
-				Application.Run(new MainForm());
+				// The main window opens only when the splash screen has loaded everything.
+				if (splashScreen.ShowDialog() == DialogResult.OK)
+				{
+					Application.Run(new MainForm());
+				}
 			}
 			catch (Exception exception)
 			{
