@@ -34,6 +34,8 @@ namespace GaldaVan.UX
         private EDDN.Connection        myEddn              = new EDDN.Connection();
         private DateTime               marketHaywire     = new DateTime(2015, 1, 1);
         private bool?                  bLoggerRunning = null;
+        private HashSet<string>        myFilesRead     = new HashSet<string>();
+        private static readonly bool   bArchiveBitKept = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
         public CommodityStatistics CommodityStatistics = new CommodityStatistics();
 
@@ -86,7 +88,7 @@ namespace GaldaVan.UX
         }
         /// <summary>
         /// Saves before deleting: with DeleteFiles set, source files that were already read
-        /// (Archive bit cleared) are removed and failures are ignored.
+        /// (no longer waiting) are removed and failures are ignored.
         /// </summary>
         public void SaveData()
         {
@@ -321,11 +323,9 @@ namespace GaldaVan.UX
                     }
                 }
 
-                // Clearing the Archive bit marks the file as consumed: PriceFiles lists only files
-                // that still have it, so the next scan skips this one.
-                FileAttributes attribute = File.GetAttributes(td_file);
-                attribute &= ~FileAttributes.Archive;
-                File.SetAttributes(td_file, attribute);
+                // Marking the file as read: PriceFiles lists only files still waiting, so the next
+                // scan skips this one.
+                MarkRead(td_file);
             }
 
             return errors;
@@ -517,9 +517,7 @@ namespace GaldaVan.UX
                             }
                         }
 
-                        FileAttributes attribute = File.GetAttributes(stationFile);
-                        attribute &= ~FileAttributes.Archive;
-                        File.SetAttributes(stationFile, attribute);
+                        MarkRead(stationFile);
                     }
                 }
             }
@@ -606,9 +604,7 @@ namespace GaldaVan.UX
                     }
                 }
 
-                FileAttributes attribute = File.GetAttributes(path);
-                attribute &= ~FileAttributes.Archive;
-                File.SetAttributes(path, attribute);
+                MarkRead(path);
 
             }
             catch (Exception ex)
@@ -693,9 +689,9 @@ namespace GaldaVan.UX
             get
             {
                 var directoryInfo = new DirectoryInfo(Settings.CsvDataFolder);
-                // Only files that still have the Archive bit are pending; the scan clears the bit
-                // after reading a file.
-                return directoryInfo.GetFiles("*.bpc").Where(fi => FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive)).Select(fi => fi.FullName).ToArray();
+                // Only files still waiting are pending; the scan marks each file read after reading
+                // it.
+                return directoryInfo.GetFiles("*.bpc").Where(fi => IsWaiting(fi)).Select(fi => fi.FullName).ToArray();
             }
         }
 
@@ -705,7 +701,7 @@ namespace GaldaVan.UX
             get
             {
                 var directoryInfo = new DirectoryInfo(Settings.CsvDataFolder);
-                return directoryInfo.GetFiles("*.bpc").Where(fi => !(FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive))).Select(fi => fi.FullName).ToArray();
+                return directoryInfo.GetFiles("*.bpc").Where(fi => !IsWaiting(fi)).Select(fi => fi.FullName).ToArray();
             }
         }
 
@@ -737,7 +733,7 @@ namespace GaldaVan.UX
                 foreach (string subdir in JsonFolders)
                 {
                     var directoryInfo = new DirectoryInfo(subdir);
-                    names.AddRange(directoryInfo.GetFiles("*.json").Where(fi => FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive)).Select(fi => fi.FullName));
+                    names.AddRange(directoryInfo.GetFiles("*.json").Where(fi => IsWaiting(fi)).Select(fi => fi.FullName));
                 }
                 return names.ToArray();
             }
@@ -752,7 +748,7 @@ namespace GaldaVan.UX
                 foreach (string subdir in JsonFolders)
                 {
                     var directoryInfo = new DirectoryInfo(subdir);
-                    names.AddRange(directoryInfo.GetFiles("*.json").Where(fi => !(FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive))).Select(fi => fi.FullName));
+                    names.AddRange(directoryInfo.GetFiles("*.json").Where(fi => !IsWaiting(fi)).Select(fi => fi.FullName));
                 }
                 return names.ToArray();
             }
@@ -779,7 +775,7 @@ namespace GaldaVan.UX
             get
             {
                 var directoryInfo = new DirectoryInfo(Settings.CsvDataFolder);
-                return directoryInfo.GetFiles("*.prices").Where(fi => FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive)).Select(fi => fi.FullName).ToArray();
+                return directoryInfo.GetFiles("*.prices").Where(fi => IsWaiting(fi)).Select(fi => fi.FullName).ToArray();
             }
         }
 
@@ -789,7 +785,7 @@ namespace GaldaVan.UX
             get
             {
                 var directoryInfo = new DirectoryInfo(Settings.CsvDataFolder);
-                return directoryInfo.GetFiles("*.prices").Where(fi => !(FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive))).Select(fi => fi.FullName).ToArray();
+                return directoryInfo.GetFiles("*.prices").Where(fi => !IsWaiting(fi)).Select(fi => fi.FullName).ToArray();
             }
         }
 
@@ -811,6 +807,7 @@ namespace GaldaVan.UX
         {
             if (Settings.DeleteFiles)
             {
+                myFilesRead.Clear();
                 foreach (string file in CsvFilesAll)
                 {
                     File.SetAttributes(file, FileAttributes.Archive);
@@ -824,6 +821,27 @@ namespace GaldaVan.UX
                     File.SetAttributes(file, FileAttributes.Archive);
                 }
             }
+        }
+
+        /// <summary>
+        /// On Windows a file waits to be read while its Archive bit is set. Where the file system
+        /// keeps no Archive bit (Mono on Linux), a file waits until this run has read it.
+        /// </summary>
+        private bool IsWaiting(FileInfo fi)
+        {
+            if (bArchiveBitKept)
+            {
+                return FileAttributes.Archive == (fi.Attributes & FileAttributes.Archive);
+            }
+            return !myFilesRead.Contains(fi.FullName);
+        }
+
+        private void MarkRead(string path)
+        {
+            FileAttributes attribute = File.GetAttributes(path);
+            attribute &= ~FileAttributes.Archive;
+            File.SetAttributes(path, attribute);
+            myFilesRead.Add(Path.GetFullPath(path));
         }
 
         public List<string> ScanCommodityData()
@@ -867,9 +885,7 @@ namespace GaldaVan.UX
                         UpdateCommodity(updateItem);
                     }
 
-                    FileAttributes attribute = File.GetAttributes(fname);
-                    attribute &= ~FileAttributes.Archive;
-                    File.SetAttributes(fname, attribute);
+                    MarkRead(fname);
                 }
             }
 
@@ -946,9 +962,7 @@ namespace GaldaVan.UX
                     }
                 }
 
-                FileAttributes attribute = File.GetAttributes(fname);
-                attribute &= ~FileAttributes.Archive;
-                File.SetAttributes(fname, attribute);
+                MarkRead(fname);
             }
 
             return errors;
