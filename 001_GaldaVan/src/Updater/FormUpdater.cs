@@ -125,6 +125,8 @@ namespace GaldaVan.Updater
                 CopyFiles(Path.GetDirectoryName(this.AssemblyPath), this.DownloadDirectory, true, "*.exe");
                 CopyFiles(Path.GetDirectoryName(this.AssemblyPath), this.DownloadDirectory, true, "*.dll");
                 File.Copy(this.AssemblyPath, Path.Combine(this.DownloadDirectory, "update.exe"), true);
+                // The copy reads its settings from update.exe.config.
+                File.Copy(this.AssemblyPath + ".config", Path.Combine(this.DownloadDirectory, "update.exe.config"), true);
                 Directory.SetCurrentDirectory(this.DownloadDirectory);
                 Process.Start("update.exe");
                 Application.Exit();
@@ -214,7 +216,7 @@ namespace GaldaVan.Updater
                     if (myWebClient.IsBusy == false && bDownloadComplete == false)
                     {
                         this.gbAction.Text = "Checking for update";
-                        myWebClient.DownloadDataAsync(new Uri(string.Format("https://bitbucket.org/Midetix/galdavan/downloads?{0}", myRandom.Next())), myDownloadPageBytes);
+                        myWebClient.DownloadDataAsync(new Uri(string.Format("{0}?{1}", Properties.Settings.Default.DownloadPage, myRandom.Next())), myDownloadPageBytes);
 
                         break;
                     }
@@ -255,7 +257,7 @@ namespace GaldaVan.Updater
                     if (myWebClient.IsBusy == false && bDownloadComplete == false)
                     {
                         this.gbAction.Text = "Download";
-                        var url = string.Format("https://bitbucket.org/Midetix/galdavan/downloads/QAA v{0}.zip", myLatestVersion);
+                        var url = string.Format("{0}/QAA v{1}.zip", Properties.Settings.Default.DownloadPage, myLatestVersion);
                         var fileName = Path.Combine(DownloadDirectory, string.Format("QAA v{0}.zip", myLatestVersion));
 
                         this.pbAction.Value = 0;

@@ -13,5 +13,14 @@ namespace GaldaVan.Updater.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://bitbucket.org/Midetix/galdavan/downloads")]
+        public string DownloadPage {
+            get {
+                return ((string)(this["DownloadPage"]));
+            }
+        }
     }
 }
