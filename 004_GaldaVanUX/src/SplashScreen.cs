@@ -151,13 +151,12 @@ namespace GaldaVan.UX
         private void SplashScreen_FormClosing(object sender, FormClosingEventArgs e)
         {
             // A close before EDDN is connected, whether from the user or after a failure, aborts
-            // the loaders and exits the application.
-            // Setting DialogResult and Application.Exit close the form again, so this acts once.
+            // the loaders and exits the application: Program opens no main window unless the
+            // result is OK. Setting DialogResult closes the form again, so this acts once.
             if(bCompleted == false && bAbort == false)
             {
                 bAbort = true;
                 DialogResult = DialogResult.Abort;
-                Application.Exit();
             }
         }
     }
