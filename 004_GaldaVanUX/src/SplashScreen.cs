@@ -152,8 +152,8 @@ namespace GaldaVan.UX
         {
             // A close before EDDN is connected, whether from the user or after a failure, aborts
             // the loaders and exits the application: Program opens no main window unless the
-            // result is OK. Setting DialogResult closes the form again, so this acts once.
-            if(bCompleted == false && bAbort == false)
+            // result is OK.
+            if(bCompleted == false)
             {
                 bAbort = true;
                 DialogResult = DialogResult.Abort;
