@@ -48,12 +48,10 @@ namespace GaldaVan.Tests
             {
                 Analytics analytics = folder.NewAnalytics();
                 using (var splash = new SplashScreen())
-                using (var timer = new Timer { Interval = 1 })
                 {
-                    // The close comes during the first loading step.
-                    timer.Tick += (sender, e) => { timer.Stop(); splash.Close(); };
-                    splash.Load += (sender, e) => timer.Start();
-                    Assert.NotEqual(DialogResult.OK, splash.ShowDialog());
+                    // The user closes the splash while the star systems load.
+                    Reflect.Find<CheckBox>(splash, "cbStarSystems").CheckStateChanged += (sender, e) => splash.Close();
+                    Assert.Equal(DialogResult.Abort, splash.ShowDialog());
                 }
                 Assert.Equal(0, analytics.StationCount);
                 Assert.False(File.Exists(Path.Combine(folder.Root, "GaldaVan.qaa")));
