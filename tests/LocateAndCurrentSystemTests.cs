@@ -63,16 +63,29 @@ namespace GaldaVan.Tests
             using (var folder = new TestFolder())
             {
                 Analytics analytics = folder.LoadAll();
-                analytics.Settings.EliteLogFolder = Path.Combine(folder.Root, "Logs");
+                string logs = Path.Combine(folder.Root, "Logs");
+                analytics.Settings.EliteLogFolder = logs;
+                // The splash scans first; the window opens after.
+                analytics.NetLogParser.ScanNetLogs(logs);
                 using (var main = new MainForm())
                 {
                     main.Show();
                     Application.DoEvents();
-                    Reflect.Call(main, "timerEddn_Tick", main, EventArgs.Empty);
-                    Assert.Equal("Eranin", Reflect.Find<StatusStrip>(main, "statusStrip").Items[2].Text);
+                    var status = Reflect.Find<StatusStrip>(main, "statusStrip").Items[2];
                     var from = Reflect.Find<SystemStationSelection>(main, "ssFrom");
+                    var to = Reflect.Find<SystemStationSelection>(main, "ssTo");
+                    Assert.Equal("Eranin", status.Text);
                     Reflect.Find<Button>(from, "btnCurrent").PerformClick();
+                    Reflect.Find<Button>(to, "btnCurrent").PerformClick();
                     Assert.Equal("Eranin", from.StarSystem.Name);
+                    Assert.Equal("Eranin", to.StarSystem.Name);
+
+                    // A newer line reaches the window on the timer's tick.
+                    File.AppendAllText(Directory.GetFiles(logs)[0], "{12:05:00} System:7(LHS 3447) Body:0 Pos:(1,2,3)\n");
+                    Reflect.Call(main, "timerEddn_Tick", main, EventArgs.Empty);
+                    Assert.Equal("LHS 3447", status.Text);
+                    Reflect.Find<Button>(from, "btnCurrent").PerformClick();
+                    Assert.Equal("LHS 3447", from.StarSystem.Name);
                     main.Close();
                 }
             }

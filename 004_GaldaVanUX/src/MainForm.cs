@@ -33,6 +33,7 @@ namespace GaldaVan.UX
                 selection.CommodityList = Commodity.CommodityNames;
             }
             Log(Program.GaldaVan.LoadingErrors);
+            ShowCurrentSystem(); // the one the splash found in the netLog
             tsStatus.Text = string.Format("{0} trading stations", Program.GaldaVan.StationCount);
         }
 
@@ -119,15 +120,21 @@ namespace GaldaVan.UX
             NetLogParser netLogParser = Program.GaldaVan.NetLogParser;
             if (netLogParser.ScanNetLogs(Program.GaldaVan.Settings.EliteLogFolder))
             {
-                ssFrom.CurrentSystem = netLogParser.CurrentSystem;
-                ssTo.CurrentSystem = netLogParser.CurrentSystem;
-                tsCurrentSystem.Text = netLogParser.CurrentSystem;
+                ShowCurrentSystem();
             }
             netLogParser.CopyErrors(lines);
 
             Log(lines);
             tsStatus.Text = string.Format("{0} trading stations", Program.GaldaVan.StationCount);
             timerEddn.Start();
+        }
+
+        private void ShowCurrentSystem()
+        {
+            string currentSystem = Program.GaldaVan.NetLogParser.CurrentSystem;
+            ssFrom.CurrentSystem = currentSystem;
+            ssTo.CurrentSystem = currentSystem;
+            tsCurrentSystem.Text = currentSystem;
         }
 
         /// <summary>
