@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds the solution and runs every test under Mono and Xvfb, then prints "N passed, N failed".
-set -eu
+set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build GaldaVan.slnx -nologo -v:q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
