@@ -169,7 +169,7 @@ namespace GaldaVan.Updater
 
         private void FindLatestVersion()
         {
-            const string pattern1 = @"href=("".*.zip"")";
+            const string pattern1 = @"href=(""[^""]*\.zip"")";
             const string pattern2 = @"QAA%20v(.*).zip";
 
             Version greatest = this.myCurrentVersion;
@@ -340,6 +340,7 @@ namespace GaldaVan.Updater
                 if (File.Exists(fileName) == false)
                 {
                     Print(string.Format("Zip file not found: {0}: Current Directory {1}", fileName, Directory.GetCurrentDirectory()));
+                    bExtractComplete = true;
                     return;
                 }
 
@@ -377,6 +378,7 @@ namespace GaldaVan.Updater
             catch (Exception ex)
             {
                 Print(ex);
+                bExtractComplete = true;
             }
         }
 
