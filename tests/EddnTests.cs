@@ -60,6 +60,7 @@ namespace GaldaVan.Tests
                     "not json",
                     Message("EO1", "Tea", "\"buyPrice\":1600,\"sellPrice\":1500,\"demand\":0,\"stationStock\":70", "2026-12-13T12:00:00", "RegulatedNoise\",\"softwareVersion\":\"v1.84"),
                     Message("EO1", "Tea", "\"buyPrice\":1600,\"sellPrice\":1500,\"demand\":0,\"stationStock\":70", "2026-12-13T12:00:00", "RegulatedNoise\",\"softwareVersion\":\"v1.85"),
+                    Message("EO1", "Tea", "\"buyPrice\":1600,\"sellPrice\":1500,\"demand\":0,\"stationStock\":70", "2026-12-13T04:30:00", "RegulatedNoise\",\"softwareVersion\":\"v1.84"),
                 });
                 var connection = new Connection();
                 List<CommodityUpdate> updates = connection.LoadCachedUpdates(cache);
@@ -67,13 +68,15 @@ namespace GaldaVan.Tests
                 connection.CopyErrors(errors);
 
                 Assert.Single(errors);
-                Assert.Equal(3, updates.Count);
+                Assert.Equal(4, updates.Count);
                 Commodity gold = updates[0].Commodity;
                 Assert.Equal(new object[] { "Asellus Primus", "EO1", CommodityType.Gold, null, 9800u, null, null },
                     new object[] { updates[0].SystemName, updates[0].Id, gold.Type, gold.BuyPrice, gold.SellPrice, gold.Demand, gold.Supply });
                 // Version 1.84 and older sent local times: the gateway's time shows the offset.
                 Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0, DateTimeKind.Utc), updates[1].Commodity.LastKnownGood.ToUniversalTime());
                 Assert.Equal(new DateTime(2026, 12, 13, 12, 0, 0, DateTimeKind.Utc), updates[2].Commodity.LastKnownGood.ToUniversalTime());
+                // A clock behind the gateway by five and a half hours.
+                Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0, DateTimeKind.Utc), updates[3].Commodity.LastKnownGood.ToUniversalTime());
                 Assert.Equal(0L, updates[1].Commodity.Demand);
             }
         }

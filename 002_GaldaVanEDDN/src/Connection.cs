@@ -44,8 +44,11 @@ namespace GaldaVan.EDDN
         /// </summary>
         public void CopyErrors(List<string> errors)
         {
-            errors.AddRange(myMessages);
-            myMessages.Clear();
+            lock (myMessages)
+            {
+                errors.AddRange(myMessages);
+                myMessages.Clear();
+            }
         }
 
         void myEddnSocket_ReceiveReady(object sender, NetMQSocketEventArgs e)
@@ -68,7 +71,10 @@ namespace GaldaVan.EDDN
             }
             catch (Exception exception)
             {
-                myMessages.Add(exception.ToString());
+                lock (myMessages)
+                {
+                    myMessages.Add(exception.ToString());
+                }
             }
         }
 
@@ -168,13 +174,15 @@ namespace GaldaVan.EDDN
                     var gwTimestampParsed = DateTimeParser.ParseDateTime(gwTimestamp);
                     // Convert to utc, black magic until we got better timezone data
                     var td = timestampParsed - gwTimestampParsed;
-                    int hours = td.Hours;
+                    // The offset is rounded to a half hour on its size; the sign is put back below.
+                    var size = td.Duration();
+                    int hours = size.Hours;
                     int minutes = 0;
-                    if (td.Minutes < 20)
+                    if (size.Minutes <= 20)
                     {
                         minutes = 0;
                     }
-                    else if (td.Minutes > 20 && td.Minutes <= 40)
+                    else if (size.Minutes > 20 && size.Minutes <= 40)
                     {
                         minutes = 30;
                     }
@@ -185,12 +193,10 @@ namespace GaldaVan.EDDN
                     }
 
                     var interval = new TimeSpan(hours, minutes, 0);
-                    // TimeSpan is immutable, so Negate returns a new value. The call leaves
-                    // interval unchanged, and for a negative difference the components from td are
-                    // already negative.
+                    // TimeSpan is immutable, so Negate returns a new value.
                     if (td.Ticks < 0L)
                     {
-                        interval.Negate();
+                        interval = interval.Negate();
                     }
 
                     timestampParsed -= interval;
@@ -351,6 +357,9 @@ namespace GaldaVan.EDDN
                     myThread.IsAlive)
                 {
                     myThread.Abort();
+                    // The aborted thread skips its own Disconnect.
+                    myThread.Join();
+                    Disconnect();
                 }
             }
             catch (Exception)
@@ -434,7 +443,10 @@ namespace GaldaVan.EDDN
             }
             catch (Exception exception)
             {
-                myMessages.Add(exception.ToString());
+                lock (myMessages)
+                {
+                    myMessages.Add(exception.ToString());
+                }
             }
         }
 
