@@ -33,6 +33,8 @@ namespace GaldaVan.Tests
             {
                 Analytics analytics = IndexOnly(folder);
                 bool abort = false;
+                // A name that only starts like "H.E. Suits" is not taken for them.
+                File.AppendAllText(Path.Combine(folder.Ocr, "prices.bpc"), "EO123;Eranin;Azeban City;Heliostatic Furnaces;0;700;0;;30;;2026-12-13T10:00:00\n");
                 var errors = analytics.ScanBpcCommodityData(ref abort);
 
                 // The header line is skipped; a system missing from the index is reported.
@@ -43,6 +45,7 @@ namespace GaldaVan.Tests
                 Assert.Equal(9800u, StationOf(analytics, "Asellus Primus", "Beagle 2 Landing").GetCommodity(CommodityType.Gold).SellPrice);
                 Commodity whisky = StationOf(analytics, "Eranin", "Azeban City").Rares["Eranin Pearl Whisky"];
                 Assert.Equal(new object[] { 500u, 20L }, new object[] { whisky.BuyPrice, whisky.Supply });
+                Assert.Null(StationOf(analytics, "Eranin", "Azeban City").GetCommodity(CommodityType.H_E__Suits));
             }
         }
 

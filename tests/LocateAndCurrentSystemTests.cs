@@ -101,6 +101,7 @@ namespace GaldaVan.Tests
                 Assert.False(parser.ScanNetLogs(Path.Combine(folder.Root, "NoLogs")));
                 Assert.True(parser.ScanNetLogs(logs));
                 Assert.Equal("Eranin", parser.CurrentSystem);
+                Assert.True(DateTime.Now - parser.LastDetection < TimeSpan.FromMinutes(1));
                 // Nothing new: no detection, the system stays.
                 Assert.False(parser.ScanNetLogs(logs));
                 File.AppendAllText(Directory.GetFiles(logs)[0], "{12:05:00} System:31(LHS 3447) Body:2 Pos:(1,2,3)\n");

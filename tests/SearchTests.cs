@@ -103,6 +103,10 @@ namespace GaldaVan.Tests
                 var hourOld = new Commodity(Guid.Empty, CommodityType.Gold, 100, 90, 5, 5, DateTime.Now.AddHours(-1));
                 Assert.True(Parameters(age: new InfoAge(TimeSpan.FromMinutes(30))).RejectSourceCommodity(hourOld));
                 Assert.False(Parameters(age: new InfoAge(TimeSpan.FromHours(2))).RejectDestinationCommodity(hourOld));
+                // An age as shown is read back, a year or more too.
+                InfoAge twoYears;
+                Assert.True(InfoAge.TryParse(new InfoAge(TimeSpan.FromDays(730)).ToString(), out twoYears));
+                Assert.Equal(730.0, twoYears.TimeSpan.TotalDays, 6);
 
                 // For sale at 100, 200 and 300: average 200, deviation 100, so a limit of 2 allows 0 to 400.
                 CommodityStatistics statistics = analytics.CommodityStatistics;
@@ -112,6 +116,15 @@ namespace GaldaVan.Tests
                 Assert.False(Parameters(stdDev: 2.0).RejectSourceCommodity(new Commodity(Guid.Empty, CommodityType.Gold, 390, 0, 0, 5, DateTime.Now)));
                 Assert.True(Parameters(stdDev: 2.0).RejectSourceCommodity(new Commodity(Guid.Empty, CommodityType.Gold, 410, 0, 0, 5, DateTime.Now)));
                 Assert.True(Parameters(stdDev: 2.0).RejectDestinationCommodity(new Commodity(Guid.Empty, CommodityType.Gold, 0, 400, 5, 0, DateTime.Now)));
+
+                // The library's summary of one type: a station without it, or without its prices,
+                // adds nothing, and each average counts only the stations with demand or supply.
+                Station algae = Sells(CommodityType.Algae, 50);
+                algae.UpdateCommodity(new Commodity(Guid.Empty, CommodityType.Gold, null, 300, 5, null, DateTime.Now));
+                StarSystems mixed = Systems(new[] { new Station("Empty"), algae, Sells(CommodityType.Gold, 100, 90), Sells(CommodityType.Gold, 200, 150, 5) });
+                var gold = mixed.CalculateCommodityStatistics(mixed.AllSystems(), CommodityType.Gold).Single();
+                Assert.Equal(new object[] { "Gold", 200.0, 200u, 120.0, 90u },
+                    new object[] { gold.Name, gold.BuyPriceAverage, gold.BuyPriceHigh, gold.SellPriceAverage, gold.SellPriceLow });
             }
         }
 

@@ -198,12 +198,11 @@ namespace GaldaVan.Elite
     }
 
     /// <summary>
-    /// Only the first matching rule in the chain is applied, so a name that starts with "He", such
-    /// as "Heliostatic", becomes "H.E. Suits" before any later rule is tried.
+    /// Only the first matching rule in the chain is applied.
     /// </summary>
     public static string ScrubName(string name)
     {
-      if (name.StartsWith("He") || name.StartsWith("H.E ") || name.StartsWith("H.E "))
+      if (name.StartsWith("HE ") || name.StartsWith("H.E ") || name.StartsWith("H E "))
       {
         name = "H.E. Suits";
       }

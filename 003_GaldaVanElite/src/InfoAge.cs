@@ -51,9 +51,9 @@ namespace GaldaVan.Elite
       // Removes the one-letter band prefix that ToString puts in front, e.g. "c: ", so its output
       // can be parsed again.
       str = Regex.Replace(str, @".: ", "");
-      // The number part allows ':' and ',' as well as digits, but the double parse below uses the
-      // current culture.
-      Match match = Regex.Match(str, @"([0123456789:.,]+) (.+)");
+      // The number part allows a sign, ':' and ',' as well as digits, but the double parse below
+      // uses the current culture.
+      Match match = Regex.Match(str, @"(-?[0123456789:.,]+) (.+)");
       if(!match.Success)
       {
         return false;
@@ -119,7 +119,7 @@ namespace GaldaVan.Elite
       else if (myTimeSpan < OneYear)
         return string.Format("f: {0:F2} mn", myTimeSpan.TotalDays / 30.41666666666666666666);
       else
-        return string.Format("g: {0:F2} y", myTimeSpan.TotalDays / 365.0);
+        return string.Format("g: {0:F2} yr", myTimeSpan.TotalDays / 365.0);
     }
   }
 }

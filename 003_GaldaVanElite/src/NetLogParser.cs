@@ -132,8 +132,7 @@ namespace GaldaVan.Elite
               bReturn = true;
               CurrentSystem = match.Groups[2].Value;
               myLastPosition = file.BaseStream.Position;
-              // LastDetection is reset to MinValue here, never set to the time of the detection.
-              LastDetection = DateTime.MinValue;
+              LastDetection = DateTime.Now;
             }
             
 

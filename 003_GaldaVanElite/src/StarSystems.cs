@@ -130,14 +130,15 @@ namespace GaldaVan.Elite
 		}
 
 		/// <summary>
-		/// Returns a one-element array. Only the first non-null commodity of each station is read.
+		/// Returns a one-element array for the given type, read from each station that trades it.
 		/// </summary>
 		public CommodityStatistic[] CalculateCommodityStatistics(IEnumerable<StarSystem> systems, CommodityType type)
 		{
 			CommodityStatistic[] returnValue = new CommodityStatistic[1];
 			var collapsedCommodities = from ss in systems.SelectMany(ss => ss.Stations)
 									   let sta = ss.Value
-									   select sta.CommoditiesNonNull.First();
+									   where sta.GetCommodity(type) != null
+									   select sta.GetCommodity(type);
 			double pAvg = 0;
 			uint? pHigh = null;
 			long demandCount = 0;
@@ -147,21 +148,18 @@ namespace GaldaVan.Elite
 
 			foreach (var c in collapsedCommodities)
 			{
-				// ReSharper disable once PossibleInvalidOperationException
-				pAvg += (uint)c.BuyPrice;
-				// ReSharper disable once PossibleInvalidOperationException
-				sAvg += (uint)c.SellPrice;
-
-				if (c.Demand > 0)
+				if (c.Demand > 0 && c.BuyPrice.HasValue)
 				{
+					pAvg += c.BuyPrice.Value;
 					++demandCount;
 					if (!pHigh.HasValue || c.BuyPrice > pHigh)
 					{
 						pHigh = c.BuyPrice;
 					}
 				}
-				if (c.Supply > 0)
+				if (c.Supply > 0 && c.SellPrice.HasValue)
 				{
+					sAvg += c.SellPrice.Value;
 					++supplyCount;
 					if (!sLow.HasValue || c.SellPrice < sLow)
 					{
@@ -170,7 +168,7 @@ namespace GaldaVan.Elite
 				}
 			}
 
-			returnValue[0].Name = "Palladium";
+			returnValue[0].Name = Commodity.CommodityNames[(int)type];
 			// Average is NaN when no station reports demand, so callers must not treat it as zero.
 			returnValue[0].BuyPriceAverage = (demandCount == 0 ? double.NaN : pAvg / demandCount);
 			returnValue[0].BuyPriceHigh = pHigh;
