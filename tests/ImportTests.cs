@@ -56,11 +56,18 @@ namespace GaldaVan.Tests
             {
                 Analytics analytics = IndexOnly(folder);
                 bool abort = false;
+                // A rare with no supply figure, and a demand given as a plain number.
+                File.AppendAllText(Path.Combine(folder.Ocr, "market.prices"),
+                    "   Lave Brandy 0 300 ? ? 2026-12-13 10:00:00 # EO124\n   Coffee 1200 0 700 - 2026-12-13 10:00:00 # EO124\n");
                 Assert.Empty(analytics.ScanPriceData(ref abort));
 
-                Commodity tea = StationOf(analytics, "LHS 3447", "Bluford Orbital").GetCommodity(CommodityType.Tea);
+                Station bluford = StationOf(analytics, "LHS 3447", "Bluford Orbital");
+                Commodity tea = bluford.GetCommodity(CommodityType.Tea);
                 Assert.Equal(new object[] { 1600u, 1500u, null, 800L },
                     new object[] { tea.BuyPrice, tea.SellPrice, tea.Demand, tea.Supply });
+                Assert.Equal(new object[] { 300u, null }, new object[] { bluford.Rares["Lave Brandy"].BuyPrice, bluford.Rares["Lave Brandy"].Supply });
+                Commodity coffee = bluford.GetCommodity(CommodityType.Coffee);
+                Assert.Equal(new object[] { 1200u, 700L }, new object[] { coffee.SellPrice, coffee.Demand });
             }
         }
 
@@ -70,6 +77,8 @@ namespace GaldaVan.Tests
             using (var folder = new TestFolder())
             {
                 Analytics analytics = IndexOnly(folder);
+                // A line may hold the id alone.
+                File.WriteAllText(Path.Combine(folder.Root, "Blacklist.csv"), "ID,Comment\nEO777\nEO666,sends bad prices\n");
                 analytics.LoadBlacklist();
                 bool abort = false;
                 Assert.Empty(analytics.ScanJsonCommodityData(ref abort));

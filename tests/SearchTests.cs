@@ -67,6 +67,39 @@ namespace GaldaVan.Tests
         }
 
         [Fact]
+        public void SelectionsOfferTheStationsGoodsAndReportEachChoice()
+        {
+            using (var folder = new TestFolder())
+            {
+                folder.LoadAll();
+                using (var main = new MainForm())
+                {
+                    main.Show();
+                    Application.DoEvents();
+                    var from = Reflect.Find<SystemStationSelection>(main, "ssFrom");
+                    ComboBox system = Reflect.Find<ComboBox>(from, "cbSystem"), station = Reflect.Find<ComboBox>(from, "cbStation"), commodity = Reflect.Find<ComboBox>(from, "cbCommodity");
+                    int changes = 0;
+                    from.SelectionChanged += (sender, e) => ++changes;
+                    system.SelectedItem = "Eranin";
+                    station.SelectedItem = "Azeban City";
+                    // Only what the chosen station sells is offered.
+                    Assert.Equal(new[] { "Gold" }, commodity.Items.Cast<string>());
+                    changes = 0;
+                    commodity.SelectedItem = "Gold";
+                    Assert.Equal(1, changes);
+                    Assert.Equal(CommodityType.Gold, from.Commodity);
+                    // Another system, or Any, offers every commodity again.
+                    system.SelectedItem = "LHS 3447";
+                    Assert.Equal(Commodity.CommodityNames.Length, commodity.Items.Count);
+                    station.SelectedItem = "Bluford Orbital";
+                    Reflect.Find<Button>(from, "btnAnySystem").PerformClick();
+                    Assert.Equal(Commodity.CommodityNames.Length, commodity.Items.Count);
+                    main.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void StationRulesFollowTheThreeStatesOfPadAndBlackMarket()
         {
             var known = new Station(Guid.Empty, "Known", DateTime.Now, null, true, true, Guid.Empty, Guid.Empty);

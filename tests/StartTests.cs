@@ -55,6 +55,27 @@ namespace GaldaVan.Tests
                 }
                 Assert.Equal(0, analytics.StationCount);
                 Assert.False(File.Exists(Path.Combine(folder.Root, "GaldaVan.qaa")));
+
+                // A step that fails is shown to the user, and gives no OK either.
+                folder.NewAnalytics();
+                File.WriteAllText(Path.Combine(folder.Root, "GaldaVan.qaa"), "not a store");
+                bool reported = false;
+                using (var splash = new SplashScreen())
+                using (var timer = new Timer { Interval = 100 })
+                {
+                    timer.Tick += (sender, e) =>
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Text == "Exception Report");
+                        if (box != null)
+                        {
+                            reported = true;
+                            box.Close();
+                        }
+                    };
+                    timer.Start();
+                    Assert.Equal(DialogResult.Abort, splash.ShowDialog());
+                }
+                Assert.True(reported);
             }
         }
 

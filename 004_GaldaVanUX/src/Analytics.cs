@@ -46,7 +46,7 @@ namespace GaldaVan.UX
 
         /// <summary>
         /// Skips a header line, then reads the first field of each comma- or semicolon-separated
-        /// line as a blacklisted id; a line with one field throws and aborts the load.
+        /// line as a blacklisted id; the comment field may be left out.
         /// </summary>
         public void LoadBlacklist()
         {
@@ -61,7 +61,7 @@ namespace GaldaVan.UX
                     string[] vals = strLine.Split(new char[] { ',', ';' });
 
                     string ID = vals[0];
-                    string comment = vals[1];
+                    string comment = vals.Length > 1 ? vals[1] : "";
 
                     myBlackListedIDs.Add(ID);
                 }
@@ -266,7 +266,7 @@ namespace GaldaVan.UX
                             // Expects a name with no digits, then tonnage, buy price, sell price
                             // and supply or demand, each of the last two possibly followed by '?'
                             // or '-', then free text and a '#' comment that must hold a timestamp.
-                            Match match = Regex.Match(line, @"([^0123456789]*)\s+(\d+)\s+(\d+)\s+(\d*\?)\s+(\d*(\?|-))\s+(.*)\s*#\s*(.*)");
+                            Match match = Regex.Match(line, @"([^0123456789]*)\s+(\d+)\s+(\d+)\s+(\d*\??)\s+(\d*(\?|-))\s+(.*)\s*#\s*(.*)");
                             if (match.Success)
                             {
                                 string strCommodityName     = match.Groups[1].Value.Trim();
@@ -293,10 +293,8 @@ namespace GaldaVan.UX
                                 Commodity commodity = null;
                                 if (commodityType == CommodityType.Unknown)
                                 {
-                                    // Rare goods must have a supply or demand value: `.Value`
-                                    // throws when that column was empty, and the whole file read
-                                    // aborts because this loop has no try/catch.
-                                    commodity = new Commodity(entryThreadId, commodityType, strCommodityName, demand_or_supply, demand_or_supply, buy, null, null, (long)demand_or_supply.Value, datetime);
+                                    // An empty supply column leaves the rare's supply unknown.
+                                    commodity = new Commodity(entryThreadId, commodityType, strCommodityName, demand_or_supply, demand_or_supply, buy, null, null, demand_or_supply, datetime);
                                 }
                                 else
                                 {
@@ -1447,7 +1445,10 @@ namespace GaldaVan.UX
             }
             catch (Exception ex)
             {
-                myErrors.Add(ex.ToString());
+                lock (myErrors)
+                {
+                    myErrors.Add(ex.ToString());
+                }
             }
         }
 
@@ -1554,9 +1555,8 @@ namespace GaldaVan.UX
         public static Commodity ParseBpc(string line, out string systemName, out string stationName, out string originalName, bool hasID = true)
         {
             string[] split = line.Split(new char[] { ',', ';' });
-            // At least 10 fields are required, but with an id the timestamp is the eleventh, so a
-            // 10-field line with an id throws here.
-            if (split.Length < 10)
+            // At least 10 fields are required, and 11 with an id, whose timestamp is the eleventh.
+            if (split.Length < (hasID ? 11 : 10))
             {
                 originalName = null;
                 systemName = null;

@@ -34,7 +34,7 @@ namespace GaldaVan.UX
             this.pbLoading.Name = "pbLoading";
             this.pbLoading.Size = new System.Drawing.Size(465, 23);
             this.pbLoading.TabIndex = 0;
-            this.pbLoading.Visible = false;
+            this.pbLoading.Visible = true;
             // 
             // label1
             // 

@@ -53,8 +53,8 @@ namespace GaldaVan.UX
         {
             try
             {
-                // The result is OK only when every step completes. An exception skips to the close
-                // below, which gives Cancel or Abort.
+                // The result is OK only when every step completes. An exception is shown, then the
+                // close below gives Cancel or Abort.
                 int nLastErrorCount = 0;
                 // Six steps, one for each PerformStep call below.
                 pbLoading.Maximum = 6;
@@ -132,9 +132,9 @@ namespace GaldaVan.UX
                 GC.Collect();
 
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-
+                MessageBox.Show(exception.ToString(), "Exception Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             // Wait a little for it to recognize a finished progress bar.
             Stopwatch watch = Stopwatch.StartNew();

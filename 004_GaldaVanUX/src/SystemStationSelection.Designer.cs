@@ -106,6 +106,7 @@ namespace GaldaVan.UX
             this.cbStation.Name = "cbStation";
             this.cbStation.Size = new System.Drawing.Size(231, 21);
             this.cbStation.TabIndex = 1;
+            this.cbStation.SelectedIndexChanged += new System.EventHandler(this.cbStation_TextUpdate);
             this.cbStation.TextUpdate += new System.EventHandler(this.cbStation_TextUpdate);
             // 
             // btnCurrent
@@ -130,6 +131,7 @@ namespace GaldaVan.UX
             this.cbCommodity.Name = "cbCommodity";
             this.cbCommodity.Size = new System.Drawing.Size(231, 21);
             this.cbCommodity.TabIndex = 2;
+            this.cbCommodity.SelectedIndexChanged += new System.EventHandler(this.cbCommodity_SelectedIndexChanged);
             // 
             // SystemStationSelection
             // 

@@ -176,12 +176,14 @@ namespace GaldaVan.UX
         private void cbSystem_SelectedIndexChanged(object sender, EventArgs e)
         {
             UpdateStations();
+            UpdateCommodities();
             OnSelectionChanged();
         }
 
         private void cbSystem_TextUpdate(object sender, EventArgs e)
         {
             UpdateStations();
+            UpdateCommodities();
             OnSelectionChanged();
         }
 
@@ -198,6 +200,7 @@ namespace GaldaVan.UX
             cbSystem.Text = myCurrentSystem;
             cbStation.Text = "";
             UpdateStations();
+            UpdateCommodities();
             OnSelectionChanged();
         }
 
@@ -206,6 +209,7 @@ namespace GaldaVan.UX
             cbSystem.Text = "";
             cbStation.Text = "";
             UpdateStations();
+            UpdateCommodities();
             OnSelectionChanged();
         }
 
@@ -213,6 +217,11 @@ namespace GaldaVan.UX
         {
             cbStation.Text = "";
             UpdateCommodities();
+            OnSelectionChanged();
+        }
+
+        private void cbCommodity_SelectedIndexChanged(object sender, EventArgs e)
+        {
             OnSelectionChanged();
         }
 
