@@ -136,9 +136,9 @@ namespace GaldaVan.Elite
 		{
 			CommodityStatistic[] returnValue = new CommodityStatistic[1];
 			var collapsedCommodities = from ss in systems.SelectMany(ss => ss.Stations)
-									   let sta = ss.Value
-									   where sta.GetCommodity(type) != null
-									   select sta.GetCommodity(type);
+									   let comm = ss.Value.GetCommodity(type)
+									   where comm != null
+									   select comm;
 			double pAvg = 0;
 			uint? pHigh = null;
 			long demandCount = 0;
