@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using Microsoft.Win32;
 
 namespace GaldaVan.Elite
 {
@@ -17,11 +16,11 @@ namespace GaldaVan.Elite
       var tokens = timestamp.Split(new char[] { '-', '+', 'T', ':' });
 
       int[] numeralSize = { 4, 2, 2, 2, 2, 2, 2, 2 };
-      char[] delimeter = { '-', '-', 'T', ':', ':', '-', ':' };
+      char[] delimiter = { '-', '-', 'T', ':', ':', '-', ':' };
       // The sixth separator starts the time zone offset, so it is changed to '+' when the
       // timestamp has a positive offset.
       if (timestamp.Contains('+'))
-        delimeter[5] = '+';
+        delimiter[5] = '+';
 
       StringBuilder sb = new StringBuilder();
       // More than eight parts, such as a date in a negative-offset string that also has extra
@@ -33,12 +32,12 @@ namespace GaldaVan.Elite
 
         sb.Append(tokens[i]);
         if (i < tokens.Length - 1)
-          sb.Append(delimeter[i]);
+          sb.Append(delimiter[i]);
       }
 
       // AssumeUniversal only applies when there is no offset; the result is converted to local
       // time.
-      return DateTime.Parse(sb.ToString(), null, System.Globalization.DateTimeStyles.AssumeUniversal); ;
+      return DateTime.Parse(sb.ToString(), null, System.Globalization.DateTimeStyles.AssumeUniversal);
     }
   }
 }

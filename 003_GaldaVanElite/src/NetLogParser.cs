@@ -19,7 +19,7 @@ namespace GaldaVan.Elite
     long myLastPosition = 0;
     bool bAbortScanning = false;
 
-    string FindLastestLogFile(string netLogsPath)
+    string FindLatestLogFile(string netLogsPath)
     {
       var files = Directory.EnumerateFiles(netLogsPath, "netLog.*.log");
 
@@ -82,16 +82,16 @@ namespace GaldaVan.Elite
 
         if (myCurrentLog == null)
         {
-          myCurrentLog = FindLastestLogFile(netLogsPath);
+          myCurrentLog = FindLatestLogFile(netLogsPath);
           if (String.IsNullOrEmpty(myCurrentLog))
             return false;
         }
         else
         {
-          var lastestFile = FindLastestLogFile(netLogsPath);
-          if (myCurrentLog != lastestFile)
+          var latestFile = FindLatestLogFile(netLogsPath);
+          if (myCurrentLog != latestFile)
           {
-            myCurrentLog = lastestFile;
+            myCurrentLog = latestFile;
             // A new log file is read from its start, or from its last 32 KB if it is larger than
             // that.
             myLastPosition = 0;

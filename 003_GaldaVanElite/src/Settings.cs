@@ -71,19 +71,19 @@ namespace GaldaVan.Elite
 
     private void LoadDeleteFiles()
     {
-      uint defaluteValue = 0;
+      uint defaultValue = 0;
       // Registry.GetValue returns null when the key is missing and the default value when only the
       // value is missing; that uint default is not an int, so it ends in the true fallback.
-      object regAlwaysOnTop = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "DeleteFiles", defaluteValue);
-      if (regAlwaysOnTop == null)
+      object regDeleteFiles = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "DeleteFiles", defaultValue);
+      if (regDeleteFiles == null)
       {
         DeleteFiles = true;
         return;
       }
 
-      if (regAlwaysOnTop is int)
+      if (regDeleteFiles is int)
       {
-        DeleteFiles = ((int)regAlwaysOnTop == 0) ? false : true;
+        DeleteFiles = ((int)regDeleteFiles == 0) ? false : true;
         return;
       }
 
@@ -92,10 +92,10 @@ namespace GaldaVan.Elite
 
     private void LoadAlwaysOnTop()
     {
-      uint defaluteValue = 0;
+      uint defaultValue = 0;
       // The uint default is not an int, so a missing value gives false through the fallback at the
       // end.
-      object regAlwaysOnTop = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "AlwaysOnTop", defaluteValue);
+      object regAlwaysOnTop = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "AlwaysOnTop", defaultValue);
       if (regAlwaysOnTop == null)
       {
         AlwaysOnTop = false;
@@ -116,10 +116,10 @@ namespace GaldaVan.Elite
     /// </summary>
     private void LoadMaxTrades()
     {
-      uint defaluteValue = 10000;
+      uint defaultValue = 10000;
       // The default is a boxed uint, and casting it to int throws, so a missing value is handled
       // by the catch.
-      object regMaxTrades = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "MaxTrades", defaluteValue);
+      object regMaxTrades = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Midetix\GaldaVan", "MaxTrades", defaultValue);
       if(regMaxTrades == null)
       {
         MaxTrades = 10000;

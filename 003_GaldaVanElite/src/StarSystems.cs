@@ -139,43 +139,43 @@ namespace GaldaVan.Elite
 									   let comm = ss.Value.GetCommodity(type)
 									   where comm != null
 									   select comm;
-			double pAvg = 0;
-			uint? pHigh = null;
+			double buyPriceSum = 0;
+			uint? buyPriceHigh = null;
 			long demandCount = 0;
-			double sAvg = 0;
-			uint? sLow = null;
+			double sellPriceSum = 0;
+			uint? sellPriceLow = null;
 			long supplyCount = 0;
 
 			foreach (var c in collapsedCommodities)
 			{
 				if (c.Demand > 0 && c.BuyPrice.HasValue)
 				{
-					pAvg += c.BuyPrice.Value;
+					buyPriceSum += c.BuyPrice.Value;
 					++demandCount;
-					if (!pHigh.HasValue || c.BuyPrice > pHigh)
+					if (!buyPriceHigh.HasValue || c.BuyPrice > buyPriceHigh)
 					{
-						pHigh = c.BuyPrice;
+						buyPriceHigh = c.BuyPrice;
 					}
 				}
 				if (c.Supply > 0 && c.SellPrice.HasValue)
 				{
-					sAvg += c.SellPrice.Value;
+					sellPriceSum += c.SellPrice.Value;
 					++supplyCount;
-					if (!sLow.HasValue || c.SellPrice < sLow)
+					if (!sellPriceLow.HasValue || c.SellPrice < sellPriceLow)
 					{
-						sLow = c.SellPrice;
+						sellPriceLow = c.SellPrice;
 					}
 				}
 			}
 
 			returnValue[0].Name = Commodity.CommodityNames[(int)type];
 			// Average is NaN when no station reports demand, so callers must not treat it as zero.
-			returnValue[0].BuyPriceAverage = (demandCount == 0 ? double.NaN : pAvg / demandCount);
-			returnValue[0].BuyPriceHigh = pHigh;
+			returnValue[0].BuyPriceAverage = (demandCount == 0 ? double.NaN : buyPriceSum / demandCount);
+			returnValue[0].BuyPriceHigh = buyPriceHigh;
 			returnValue[0].BuyPriceStdDev = 0f;
 
-			returnValue[0].SellPriceAverage = (supplyCount == 0 ? double.NaN : sAvg / supplyCount);
-			returnValue[0].SellPriceLow = sLow;
+			returnValue[0].SellPriceAverage = (supplyCount == 0 ? double.NaN : sellPriceSum / supplyCount);
+			returnValue[0].SellPriceLow = sellPriceLow;
 			returnValue[0].SellPriceStdDev = 0f;
 
 			return returnValue;
