@@ -265,7 +265,7 @@ namespace GaldaVan.EDDN
                     {
                         Disconnect();
                         Connect();
-                        myMessages.Add(string.Format("Reconnected to EDDN"));
+                        myMessages.Add("Reconnected to EDDN");
                     }
                 }
 
@@ -301,9 +301,7 @@ namespace GaldaVan.EDDN
             directory = string.Join("_", directory.Split(Path.GetInvalidPathChars()));
             filename = string.Join("_", filename.Split(Path.GetInvalidFileNameChars()));
 
-            var path = Path.Combine(directory, filename);
-
-            return path;
+            return Path.Combine(directory, filename);
         }
 
         /// <summary>
@@ -434,7 +432,7 @@ namespace GaldaVan.EDDN
                             Connect();
                             lock (myMessages)
                             {
-                                myMessages.Add(string.Format("Reconnected to EDDN"));
+                                myMessages.Add("Reconnected to EDDN");
                             }
                         }
                     }
