@@ -32,7 +32,7 @@ namespace GaldaVan.Updater
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormUpdater));
             this.pbAction = new System.Windows.Forms.ProgressBar();
             this.gbAction = new System.Windows.Forms.GroupBox();
-            this.timer100 = new System.Windows.Forms.Timer(this.components);
+            this.timerStateMachine = new System.Windows.Forms.Timer(this.components);
             this.gbAction.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -60,11 +60,11 @@ namespace GaldaVan.Updater
             this.gbAction.TabIndex = 1;
             this.gbAction.TabStop = false;
             // 
-            // timer100
+            // timerStateMachine
             // 
-            this.timer100.Enabled = true;
-            this.timer100.Interval = 500;
-            this.timer100.Tick += new System.EventHandler(this.timer100_Tick);
+            this.timerStateMachine.Enabled = true;
+            this.timerStateMachine.Interval = 500;
+            this.timerStateMachine.Tick += new System.EventHandler(this.timerStateMachine_Tick);
             // 
             // FormUpdater
             // 
@@ -90,6 +90,6 @@ namespace GaldaVan.Updater
 
         private System.Windows.Forms.ProgressBar pbAction;
         private System.Windows.Forms.GroupBox gbAction;
-        private System.Windows.Forms.Timer timer100;
+        private System.Windows.Forms.Timer timerStateMachine;
     }
 }

@@ -35,7 +35,7 @@ namespace GaldaVan.Updater
         Version myLatestVersion;
         string myDownloadPageHtml;
         WebClient myWebClient;
-        bool bStateMachingRunning;
+        bool bStateMachineRunning;
         byte[] myDownloadPageBytes;
         Stopwatch myStopWatch;
         bool bExtractComplete;
@@ -54,16 +54,14 @@ namespace GaldaVan.Updater
         {
             get
             {
-                var filename = Path.Combine(TargetDirectory, "GaldaVan.UX.exe");
-                return filename;
+                return Path.Combine(TargetDirectory, "GaldaVan.UX.exe");
             }
         }
         string AssemblyPath
         {
             get
             {
-                var path = Assembly.GetExecutingAssembly().Location;
-                return path;
+                return Assembly.GetExecutingAssembly().Location;
             }
         }
 
@@ -97,9 +95,7 @@ namespace GaldaVan.Updater
         {
             get
             {
-                var path = Assembly.GetExecutingAssembly().Location;
-                var filename = Path.GetFileNameWithoutExtension(path);
-                return filename;
+                return Path.GetFileNameWithoutExtension(Assembly.GetExecutingAssembly().Location);
             }
         }
         private static void CopyFiles(string sourcePath, string destinationPath, bool overwrite, string searchPattern)
@@ -146,14 +142,14 @@ namespace GaldaVan.Updater
             }
         }
 
-        private void timer100_Tick(object sender, EventArgs e)
+        private void timerStateMachine_Tick(object sender, EventArgs e)
         {
-            if (bStateMachingRunning)
+            if (bStateMachineRunning)
                 return;
 
             try
             {
-                bStateMachingRunning = true;
+                bStateMachineRunning = true;
                 RunStateMachine();
             }
             catch (Exception ex)
@@ -162,28 +158,28 @@ namespace GaldaVan.Updater
             }
             finally
             {
-                bStateMachingRunning = false;
+                bStateMachineRunning = false;
             }
         }
 
 
         private void FindLatestVersion()
         {
-            const string pattern1 = @"href=(""[^""]*\.zip"")";
-            const string pattern2 = @"QAA%20v(.*).zip";
+            const string linkPattern = @"href=(""[^""]*\.zip"")";
+            const string versionPattern = @"QAA%20v(.*).zip";
 
             Version greatest = this.myCurrentVersion;
 
-            var matches = Regex.Matches(this.myDownloadPageHtml, pattern1);
+            var matches = Regex.Matches(this.myDownloadPageHtml, linkPattern);
             if (matches.Count > 0)
             {
                 foreach (Match match in matches)
                 {
-                    var val = match.Groups[1].Value;
-                    var m2 = Regex.Match(val, pattern2);
-                    if (m2.Success)
+                    var link = match.Groups[1].Value;
+                    var versionMatch = Regex.Match(link, versionPattern);
+                    if (versionMatch.Success)
                     {
-                        var ver = new Version(m2.Groups[1].Value);
+                        var ver = new Version(versionMatch.Groups[1].Value);
                         if (greatest < ver)
                         {
                             greatest = ver;
@@ -358,8 +354,6 @@ namespace GaldaVan.Updater
                         }
                     }
 
-                    new List<byte>((int)zip.Entries.First().Length);
-
                     foreach (var entry in zip.Entries)
                     {
                         if (string.IsNullOrEmpty(entry.Name) == false)
@@ -463,7 +457,7 @@ namespace GaldaVan.Updater
             }
             this.myLastLogMsg = msg;
             string message = string.Format("{0} {1}\r\n", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss "), msg);
-            using (var stream = new StreamWriter(GaldaVan.Updater.FormUpdater.myLogPath, true))
+            using (var stream = new StreamWriter(myLogPath, true))
             {
                 stream.Write(message);
             }
