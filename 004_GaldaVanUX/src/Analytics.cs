@@ -263,42 +263,42 @@ namespace GaldaVan.UX
                         }
                         else
                         {
-                            // Expects a name with no digits, then tonnage, buy price, sell price
-                            // and supply or demand, each of the last two possibly followed by '?'
-                            // or '-', then free text and a '#' comment that must hold a timestamp.
+                            // Expects a name with no digits, then sell price, buy price, demand
+                            // and supply, each of the last two possibly followed by '?' or '-',
+                            // then free text and a '#' comment that must hold a timestamp.
                             Match match = Regex.Match(line, @"([^0123456789]*)\s+(\d+)\s+(\d+)\s+(\d*\??)\s+(\d*(\?|-))\s+(.*)\s*#\s*(.*)");
                             if (match.Success)
                             {
                                 string strCommodityName     = match.Groups[1].Value.Trim();
-                                var tonnage                 = ParseUintNullable(match.Groups[2].Value);
-                                var buy                     = ParseUintNullable(match.Groups[3].Value);
-                                var sell                    = ParseIntNullable(match.Groups[4].Value.Replace("?", ""));
-                                var demand_or_supply        = ParseIntNullable(match.Groups[5].Value.Replace("?", "").Replace("-", ""));
+                                var sellPrice               = ParseUintNullable(match.Groups[2].Value);
+                                var buyPrice                = ParseUintNullable(match.Groups[3].Value);
+                                var demand                  = ParseIntNullable(match.Groups[4].Value.Replace("?", ""));
+                                var supply                  = ParseIntNullable(match.Groups[5].Value.Replace("?", "").Replace("-", ""));
                                 var phrase                  = match.Groups[7].Value;
                                 var datetime                = ParseDateTime(phrase);
                                                                                     
                                 // A zero in any numeric column is stored as null (unknown), the
                                 // same way the .bpc parser treats zeros.
-                                if (tonnage.HasValue && tonnage.Value == 0) tonnage = null;
-                                if (buy.HasValue && buy.Value == 0) buy = null;
-                                if (sell.HasValue && sell.Value == 0) sell = null;
-                                if (demand_or_supply.HasValue && demand_or_supply.Value == 0) demand_or_supply = null;
+                                if (sellPrice.HasValue && sellPrice.Value == 0) sellPrice = null;
+                                if (buyPrice.HasValue && buyPrice.Value == 0) buyPrice = null;
+                                if (demand.HasValue && demand.Value == 0) demand = null;
+                                if (supply.HasValue && supply.Value == 0) supply = null;
                                 // userid is under message.message.matches.groups[8]
 
-                                var anames                  = match.Groups[8].Value.Split(new Char[] { '_' });
-                                string entryThreadName      = anames[0];
-                                Guid entryThreadId          = GuidParser.ParseUserId(entryThreadName);
+                                var uploaderParts           = match.Groups[8].Value.Split(new Char[] { '_' });
+                                string uploaderName         = uploaderParts[0];
+                                Guid uploaderGuid           = GuidParser.ParseUserId(uploaderName);
                                 CommodityType commodityType = Commodity.TypeFromName(strCommodityName);
 
                                 Commodity commodity = null;
                                 if (commodityType == CommodityType.Unknown)
                                 {
                                     // An empty supply column leaves the rare's supply unknown.
-                                    commodity = new Commodity(entryThreadId, commodityType, strCommodityName, demand_or_supply, demand_or_supply, buy, null, null, demand_or_supply, datetime);
+                                    commodity = new Commodity(uploaderGuid, commodityType, strCommodityName, supply, supply, buyPrice, null, null, supply, datetime);
                                 }
                                 else
                                 {
-                                    commodity = new Commodity(entryThreadId, commodityType, buy, tonnage, sell, demand_or_supply, datetime);
+                                    commodity = new Commodity(uploaderGuid, commodityType, buyPrice, sellPrice, demand, supply, datetime);
                                 }
 
                                 // A system/station header is resolved only at the first commodity
@@ -307,7 +307,7 @@ namespace GaldaVan.UX
                                 if ((null != curStnName) && (null != curSysName))
                                 {
                                     curSys = Program.GaldaVan.StarSystems.FindOrGenerate(curSysName, datetime);
-                                    curStn = curSys.FindOrGenerate(curStnName, datetime, null, null, null, entryThreadName);
+                                    curStn = curSys.FindOrGenerate(curStnName, datetime, null, null, null, uploaderName);
                                     curStnName = null;
                                     curSysName = null;
                                 }
@@ -334,7 +334,7 @@ namespace GaldaVan.UX
             DateTime value;
             // Tries the runtime's default parsing first and treats a time with no zone as UTC;
             // when nothing can be read, the result is DateTime.MinValue.
-            if (!DateTime.TryParse(line, (IFormatProvider)null, DateTimeStyles.AssumeUniversal, out value))
+            if (!DateTime.TryParse(line, null, DateTimeStyles.AssumeUniversal, out value))
             {
                 value = DateTime.MinValue;
 
@@ -356,7 +356,7 @@ namespace GaldaVan.UX
 
                     // Parse can still throw here for impossible values such as month 13, since the
                     // regex checks only the shape.
-                    value = DateTime.Parse(poorMansFormat, (IFormatProvider)null, DateTimeStyles.AssumeUniversal);
+                    value = DateTime.Parse(poorMansFormat, null, DateTimeStyles.AssumeUniversal);
                 }
             }
 
@@ -389,7 +389,7 @@ namespace GaldaVan.UX
 
         public int StationCount
         {
-            get { return (int)(from kvp in Program.GaldaVan.StarSystems
+            get { return (from kvp in Program.GaldaVan.StarSystems
                                from station in kvp.Value.Stations.Values
                                where station.IsTrading
                                select station).Count(); }
@@ -907,7 +907,7 @@ namespace GaldaVan.UX
 
                 if (abort)
                 {
-                    errors.Add(String.Format("Aborted"));
+                    errors.Add("Aborted");
                     return errors;
                 }
 
@@ -1457,14 +1457,12 @@ namespace GaldaVan.UX
         /// Both lists go into one result; sell entries carry only the source side and purchase
         /// entries only the destination side, the other fields being null.
         /// </summary>
-        public List<Trade> LocateCommodity(CommodityType commodityType, bool bForSale, bool bWillPurcahse)
+        public List<Trade> LocateCommodity(CommodityType commodityType, bool bForSale, bool bWillPurchase)
         {
             List<Trade> forSale = new List<Trade>();
 
-            foreach (var kvpSystem in StarSystems.AllSystems())
+            foreach (StarSystem orgSys in StarSystems.AllSystems())
             {
-                StarSystem orgSys = kvpSystem;
-
                 foreach (var stnStation in orgSys.Stations.Values)
                 {
                     if (bForSale)
@@ -1475,7 +1473,7 @@ namespace GaldaVan.UX
                             forSale.Add(new Trade(orgSys, stnStation, commodity, null, null, null));
                         }
                     }
-                    if (bWillPurcahse)
+                    if (bWillPurchase)
                     {
                         GaldaVan.Elite.Commodity commodity = stnStation.CommoditiesWillPurchase[(int)commodityType];
                         if (null != commodity)
@@ -1495,10 +1493,8 @@ namespace GaldaVan.UX
 
             // Walks the whole store and lists one entry, with source station only, for each rare
             // good held by any station.
-            foreach (var kvpSystem in StarSystems.Select(kvp => kvp.Value))
+            foreach (StarSystem orgSys in StarSystems.Select(kvp => kvp.Value))
             {
-                StarSystem orgSys = kvpSystem;
-                
                 foreach (var stnStation in orgSys.Stations.Select(kvp=> kvp.Value))
                 {
                     if (stnStation.HasRares)
@@ -1549,8 +1545,8 @@ namespace GaldaVan.UX
 
         /// <summary>
         /// Returns null for short lines, comment lines starting with '#' and header rows. Column
-        /// order: optional id, system, station, commodity, tonnage, buy price, an unnamed value, a
-        /// skipped column, sell price, a skipped column, then a UTC timestamp. Zeros become null.
+        /// order: optional id, system, station, commodity, sell price, buy price, demand, a skipped
+        /// column, supply, a skipped column, then a UTC timestamp. Zeros become null.
         /// </summary>
         public static Commodity ParseBpc(string line, out string systemName, out string stationName, out string originalName, bool hasID = true)
         {
@@ -1566,11 +1562,11 @@ namespace GaldaVan.UX
 
             int idx = 0;
 
-            string strEntryThreadName = "csv";
+            string strUploaderId = "csv";
             if (hasID)
             {
-                strEntryThreadName = Commodity.UnescapeSingleQuotes(StarSystem.ScrubNames(split[idx++]));
-                if (strEntryThreadName.Trim().StartsWith("#"))
+                strUploaderId = Commodity.UnescapeSingleQuotes(StarSystem.ScrubNames(split[idx++]));
+                if (strUploaderId.Trim().StartsWith("#"))
                 {
                     originalName = null;
                     systemName = null;
@@ -1597,61 +1593,61 @@ namespace GaldaVan.UX
             if (stationName == "Station") return null;
             if (commodityName == "Commodity") return null;
 
-            uint? tonnage = null;
-            uint tonnage_tmp = 0;
-            if (uint.TryParse(split[idx++], out tonnage_tmp)) {
+            uint? sellPrice = null;
+            uint sellPrice_tmp = 0;
+            if (uint.TryParse(split[idx++], out sellPrice_tmp)) {
 
-                tonnage = tonnage_tmp;
-                if (0 == tonnage) tonnage = null;
+                sellPrice = sellPrice_tmp;
+                if (0 == sellPrice) sellPrice = null;
             }
 
 
-            uint? buypc = null;
-            uint buypc_tmp = 0;
-            if (uint.TryParse(split[idx++], out buypc_tmp)) {
+            uint? buyPrice = null;
+            uint buyPrice_tmp = 0;
+            if (uint.TryParse(split[idx++], out buyPrice_tmp)) {
 
-                buypc = buypc_tmp;
-                if (0 == buypc) buypc = null;
+                buyPrice = buyPrice_tmp;
+                if (0 == buyPrice) buyPrice = null;
             }
 
 
-            long? unknown0 = null; 
-            long unknown0_tmp = 0;
-            if (long.TryParse(split[idx++], out unknown0_tmp)) {
+            long? demand = null; 
+            long demand_tmp = 0;
+            if (long.TryParse(split[idx++], out demand_tmp)) {
 
-                unknown0 = unknown0_tmp;
-                if (0==unknown0) unknown0 = null;
+                demand = demand_tmp;
+                if (0==demand) demand = null;
             }
 
 
             idx++;
-            long? sell = null;
-            long sell_tmp = 0;
-            if (long.TryParse(split[idx++], out sell_tmp)) {
+            long? supply = null;
+            long supply_tmp = 0;
+            if (long.TryParse(split[idx++], out supply_tmp)) {
 
-                sell = sell_tmp;
-                if (0 == sell) sell = null;
+                supply = supply_tmp;
+                if (0 == supply) supply = null;
             }
 
             idx++;
 
             DateTime record = DateTime.Parse(split[idx++], null, DateTimeStyles.AssumeUniversal);
 
-            Guid userId = GuidParser.ParseUserId(strEntryThreadName);
+            Guid userId = GuidParser.ParseUserId(strUploaderId);
             CommodityType type = Commodity.TypeFromName(commodityName);
 
             Commodity commodity = null;
             if (type == CommodityType.Unknown)
             {
-                // A rare good without both a buy and a sell price is dropped entirely.
-                if (null == sell) return null;
-                if (null == buypc) return null;
-                commodity = new Commodity(userId, type, originalName, 0, (int)sell, buypc, tonnage, unknown0, sell, record);
+                // A rare good without both a supply and a buy price is dropped entirely.
+                if (null == supply) return null;
+                if (null == buyPrice) return null;
+                commodity = new Commodity(userId, type, originalName, 0, (int)supply, buyPrice, sellPrice, demand, supply, record);
             }
             else
             {
                 // You can buy/sell a rare good, but Trinket of hyperspace does have a quantity
-                commodity = new Commodity(userId, type, buypc, tonnage, unknown0, sell, record);
+                commodity = new Commodity(userId, type, buyPrice, sellPrice, demand, supply, record);
             }
 
             return commodity;

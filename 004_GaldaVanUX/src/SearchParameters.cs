@@ -31,7 +31,7 @@ namespace GaldaVan.UX
             InfoAgeLimit = infoAgeLimit;
             // The square of the limit is stored so RejectTrade can compare against LengthSquared
             // without a square root. For example, a 20 ly limit is stored as 400.
-            TradeDistanceLimitSqr = tradeDistanceLimit.HasValue ? (float?)(tradeDistanceLimit * tradeDistanceLimit) : null;
+            TradeDistanceLimitSqr = tradeDistanceLimit.HasValue ? tradeDistanceLimit * tradeDistanceLimit : null;
             BelowCR = belowCR;
             StdDevLimit = stdDevLimit;
             AvoidDuplicates = avoidDuplicates;
